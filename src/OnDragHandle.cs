@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+
+using UnityEngine.EventSystems;
+
+
+
+
+    
+public class OnDragHandle : UnityEngine.EventSystems.UIBehaviour, IDragHandler
+{
+    static Action<string, Transform, Vector2> onDragCallback = null;
+
+    public static void SetDragCallback(Action<string, Transform, Vector2> callback)
+    {
+        onDragCallback = callback;
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        // Name is the raycast hit's; transform is this handler's.
+        if (onDragCallback != null)
+            onDragCallback(eventData.pointerCurrentRaycast.gameObject.name, transform, eventData.position);
+    }
+}
