@@ -290,6 +290,7 @@ public class IapPurchase
         ilb.m_sand_box = string.IsNullOrEmpty(m_cur_transaction.orderId) ? 1 : 0;
         ilb.m_orderId = string.IsNullOrEmpty(m_cur_transaction.orderId)? string.Empty : m_cur_transaction.orderId;
         ilb.m_is_subscript = IapUtil.IsSubScriptProduct(ilb.m_product_id);
+        RecordLocalData(ilb);
 
         IsRegularSending = true;
 

@@ -137,8 +137,8 @@ public class PathFinder
             {
                 building_list.Add(path_idx);
             } 
-            // 排除 最近过的点 和 已被占据的点
-            else if (path_endpoint_index != lastIdx && !occupy_path_idx_set.Contains(path_endpoint_index))
+            // 排除 最近过的点 和 已被占据的路线
+            else if (path_endpoint_index != lastIdx && !occupy_path_idx_set.Contains(path_idx))
             {
                 available_paths.Add(path_idx);
             }

@@ -20,9 +20,6 @@ public class RenderQueue : MonoBehaviour {
 
 			for (int i = 0; i < go.transform.childCount; ++i)
 			{
-				Renderer s = go.transform.GetChild(i).GetComponent<Renderer>();
-				if (s != null)
-					s.material.renderQueue += num;
 				EnumRender (go.transform.GetChild (i).gameObject);
 			}
 	}

@@ -155,3 +155,38 @@ public class LeveledAsset : MonoBehaviour
     }
 
 }
+
+public class Util
+{
+    public static void SetActive(Transform trans, bool active)
+    {
+        trans.gameObject.SetActive(active);
+    }
+
+    /// <summary>
+    /// The first T on the transform or below it, inactive objects included.
+    /// </summary>
+    public static T GetOneWidget<T>(Transform trans) where T : Component
+    {
+        T[] widgets = trans.GetComponentsInChildren<T>(true);
+        return widgets.Length > 0 ? widgets[0] : null;
+    }
+
+    /// <summary>
+    /// A name suffix from the params, e.g. (1, 0) gives "_1_0".
+    /// </summary>
+    public static string AddParamList(List<object> param_list)
+    {
+        string suffix = string.Empty;
+        for (int i = 0; i < param_list.Count; i++)
+        {
+            suffix += "_" + param_list[i];
+        }
+        return suffix;
+    }
+
+    public static string GetPersistentDataPath()
+    {
+        return Application.persistentDataPath + "/";
+    }
+}
