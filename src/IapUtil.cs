@@ -7,14 +7,14 @@ using Prime31;
 /// </summary>
 public class IapUtil
 {
-    const string PUBLIC_KEY = "lycity-google-play-public-key";
+    const string PUBLIC_KEY = "city-google-play-public-key";
 
     // The gem packs and the subscription: product id, gems, price in USD.
-    public static string[] m_real_product_id = { "com.lycity.gem100", "com.lycity.gem500", "com.lycity.gem1100",
-        "com.lycity.gem2500", "com.lycity.gem3750", "com.lycity.gem7500", "com.lycity.gem18000", "com.lycity.monthcard" };
+    public static string[] m_real_product_id = { "com.city.gem100", "com.city.gem500", "com.city.gem1100",
+        "com.city.gem2500", "com.city.gem3750", "com.city.gem7500", "com.city.gem18000", "com.city.monthcard" };
     static int[] m_gems = { 100, 500, 1100, 2500, 3750, 7500, 18000, 300 };
     static float[] m_prices = { 0.99f, 4.99f, 9.99f, 19.99f, 29.99f, 49.99f, 99.99f, 4.99f };
-    const string SUBSCRIPTION_ID = "com.lycity.monthcard";
+    const string SUBSCRIPTION_ID = "com.city.monthcard";
 
     public static Action<List<object>, List<object>> receivedEventCallBack;
     public static Action<string> receivedFailEventCallBack;

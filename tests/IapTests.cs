@@ -50,11 +50,11 @@ public class IapTests : IDisposable
         IapPurchase.IapLocalBrief ilb = default(IapPurchase.IapLocalBrief);
         ilb.user_id = 1001;
         ilb.m_gem_num = 1100;
-        ilb.m_product_id = "com.lycity.gem1100";
+        ilb.m_product_id = "com.city.gem1100";
         ilb.m_transaction_id = token;
         ilb.m_receipt = token;
         ilb.m_purchase_token = token;
-        ilb.m_package_name = "com.lycity.game";
+        ilb.m_package_name = "com.city.game";
         ilb.m_orderId = "GPA.7777-1";
         ilb.m_step = step;
         return ilb;
@@ -65,7 +65,7 @@ public class IapTests : IDisposable
     {
         Assert.True(IapPurchase.CanPurchase());
 
-        Buy("com.lycity.gem500");
+        Buy("com.city.gem500");
 
         Assert.Equal(10104, IapPurchase.GetLastErrorCode());
         Assert.Empty(Arrived("/iap/gem_recharge"));
@@ -78,12 +78,12 @@ public class IapTests : IDisposable
         GoogleIAB.paid = true;
         GameServer.s_confirm_code = 0;
 
-        Buy("com.lycity.gem500");
+        Buy("com.city.gem500");
 
         Assert.Equal(0, IapPurchase.GetLastErrorCode());
         string sent = Assert.Single(Arrived("/iap/gem_recharge"));
         Assert.Contains("key0=500&key1=42", sent);
-        Assert.Contains("item_id=com.lycity.gem500&user_id=1001&package_name=com.lycity.game&is_sand_box=0&orderId=GPA.", sent);
+        Assert.Contains("item_id=com.city.gem500&user_id=1001&package_name=com.city.game&is_sand_box=0&orderId=GPA.", sent);
         Assert.Null(PendingRecord());
     }
 
@@ -92,15 +92,15 @@ public class IapTests : IDisposable
     {
         GoogleIAB.paid = true;
 
-        Buy("com.lycity.gem2500");
+        Buy("com.city.gem2500");
 
         Assert.Equal(10105, IapPurchase.GetLastErrorCode());
         JSONObject record = PendingRecord();
-        Assert.Equal("com.lycity.gem2500", record["product_id"].str);
+        Assert.Equal("com.city.gem2500", record["product_id"].str);
         Assert.Equal((int)IapPurchase.IAP_PURCHASE_STEP.SEND_SERVER_BEGIN, record["step"].n1);
 
         // A purchase while that record is pending is refused before the store.
-        Buy("com.lycity.gem100");
+        Buy("com.city.gem100");
         Assert.Equal(12045, IapPurchase.GetLastErrorCode());
         Assert.Single(Arrived("/iap/gem_recharge"));
 
@@ -118,7 +118,7 @@ public class IapTests : IDisposable
         Assert.Null(PendingRecord());
         string[] resent = Arrived("/iap/operate_gem_recharge");
         Assert.Equal(2, resent.Length);
-        Assert.Contains("package_name=com.lycity.game&is_sand_box=0&orderId=GPA.", resent[1]);
+        Assert.Contains("package_name=com.city.game&is_sand_box=0&orderId=GPA.", resent[1]);
         Assert.Contains("purchase_token=" + record["purchase_token"].str + "&", resent[1]);
     }
 
@@ -129,12 +129,12 @@ public class IapTests : IDisposable
         foreach (int code in new[] { 30001, 31009, 31100, 31199 })
         {
             GameServer.s_confirm_code = code;
-            Buy("com.lycity.gem100");
+            Buy("com.city.gem100");
             Assert.Null(PendingRecord());
         }
 
         GameServer.s_confirm_code = 31200;
-        Buy("com.lycity.gem100");
+        Buy("com.city.gem100");
         Assert.NotNull(PendingRecord());
 
         // The delayed resend drops a record on any positive code but 10000.

@@ -74,7 +74,7 @@ namespace Prime31
                 {"productId", sku},
                 {"orderId", "GPA.0000-" + m_order_seq},
                 {"purchaseToken", Guid.NewGuid().ToString("N")},
-                {"packageName", "com.lycity.game"}
+                {"packageName", "com.city.game"}
             }));
         }
     }
