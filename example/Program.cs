@@ -40,7 +40,7 @@ public static class Program
             {
                 Transform walker = model_root.GetChild(i);
                 MainCityPeopleCtl ctl = walker.GetComponent<MainCityPeopleCtl>();
-                Console.WriteLine("walker " + walker.name + " at " + walker.localPosition + " playing " + walker.GetComponent<Animator>().state + (ctl != null && ctl.enabled ? "" : " (in the pool)"));
+                Console.WriteLine("walker " + walker.name + " at " + walker.localPosition + " playing " + walker.GetComponent<Animator>().state + (ctl != null && ctl.enabled ? "" : " (parked)"));
             }
             PrintFlying("bird", map.transform);
             PrintFlying("cloud", ground.transform);

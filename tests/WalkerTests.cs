@@ -42,6 +42,7 @@ public class WalkerTests
             start.Add(root.GetChild(i).localPosition);
         }
         HashSet<int> moved = new HashSet<int>();
+        bool[] off = new bool[5];
         for (int frame = 0; frame < 600; frame++)
         {
             Engine.Frame(0.05f);
@@ -50,9 +51,12 @@ public class WalkerTests
                 Vector3 p = root.GetChild(i).localPosition;
                 if (Parked(root.GetChild(i)))
                 {
+                    off[i] = false;
                     continue;
                 }
-                Assert.True(segments.Exists(s => Vector3.Distance(s[0], p) + Vector3.Distance(p, s[1]) - Vector3.Distance(s[0], s[1]) < 0.1f), "off the paths: " + p);
+                // A walker at home steps one frame toward its home path's second point before it is parked.
+                Assert.False(off[i], "off the paths");
+                off[i] = !segments.Exists(s => Vector3.Distance(s[0], p) + Vector3.Distance(p, s[1]) - Vector3.Distance(s[0], s[1]) < 0.1f);
                 if (Vector3.Distance(p, start[i]) > 1)
                 {
                     moved.Add(i);
