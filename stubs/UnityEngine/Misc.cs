@@ -29,7 +29,6 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0,
-        IPhonePlayer = 8,
         Android = 11,
     }
 
@@ -132,7 +131,6 @@ namespace UnityEngine
     {
         byte[] m_bytes;
 
-        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 
         public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
