@@ -131,6 +131,8 @@ public class ConfigUtil
             case ConfigType.MainSceneTaskOn: return new JSONObject(true);
             case ConfigType.MainSceneRallyWarOn: return new JSONObject(true);
             case ConfigType.MainSceneAttackOn: return new JSONObject(true);
+            case ConfigType.MainSceneBroadcastOn: return new JSONObject(true);
+            case ConfigType.MainSceneAttackAlertOn: return new JSONObject(true);
             case ConfigType.AttackAnimationOn: return new JSONObject(true);
             case ConfigType.MAIN_SCENE_BROADCAST: return new JSONObject(true);
             case ConfigType.ForgeScrollNumOn: return new JSONObject(true);

@@ -254,7 +254,11 @@ public class MainCityPeopleManager : MonoBehaviour
     private IEnumerator HandleEndActionCoroutine(int scene_id, MainCityPeopleCtl ctl)
     {
         yield return new WaitForSeconds(UnityEngine.Random.Range(5, 10));
-        // Throws if action_uninit cleared this map while the coroutine was waiting.
+        // action_uninit destroyed the walker while the coroutine was waiting.
+        if (!ctl)
+        {
+            yield break;
+        }
         List<int> build_pos_list = scene2BuildPosMap[scene_id];
         int build_pos_id = 101;
         if (build_pos_list.Count != 0)

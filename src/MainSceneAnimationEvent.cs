@@ -38,6 +38,10 @@ public class MainSceneAnimationEvent : MonoBehaviour
         j.AddField("event_id", event_id);
         j.AddField("event_name", "cg_animation");
         MsgManager.BroadcastToLua(action, j.ToString());
+        if (AnimAction != null)
+        {
+            AnimAction(action, event_id, "cg_animation");
+        }
     }
 
     private static Action<string, string, string> AnimAction = null;

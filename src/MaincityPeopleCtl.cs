@@ -254,6 +254,8 @@ public class MainCityPeopleCtl : MonoBehaviour
                 }
 
             }
+            // Parked and handed back: the states below wait for the next round.
+            return;
         }
 
         stateInfo = m_model_animator.GetCurrentAnimatorStateInfo(0);
@@ -332,7 +334,11 @@ public class MainCityPeopleCtl : MonoBehaviour
                 if (distance < CHANGE_NAV_POINT_THRESHOLD)
                 {
                     MoveToNextPoint();
-                    Move();
+                    // A route that ended in Terminate leaves the Disappear clip playing.
+                    if (!is_disappearing)
+                    {
+                        Move();
+                    }
                 }
                 break;
             default:
@@ -677,6 +683,7 @@ public class MainCityPeopleCtl : MonoBehaviour
     //检查是否到达末尾，然后更改寻路路线回家
     void CheckNewPath()
     {
+        Vector3[] last_nav_point_list = m_nav_point_list;
         //后往前走。
         if (m_from_nav_point_index + 1 >= m_nav_point_list.Length)
         {
@@ -713,9 +720,10 @@ public class MainCityPeopleCtl : MonoBehaviour
 
         }
 
-        //数据有问题直接跳到Terminate
-        if (m_nav_point_list.Length == 0)
+        //数据有问题直接跳到Terminate; the finished route is kept so Update can play Disappear on it.
+        if (m_nav_point_list.Length <= 1)
         {
+            m_nav_point_list = last_nav_point_list;
             Terminate();
             return;
         }

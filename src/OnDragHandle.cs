@@ -18,8 +18,9 @@ public class OnDragHandle : UnityEngine.EventSystems.UIBehaviour, IDragHandler
 
     public void OnDrag(PointerEventData eventData)
     {
-        // Name is the raycast hit's; transform is this handler's.
+        // Name is the raycast hit's, empty off every target; transform is this handler's.
+        GameObject hit = eventData.pointerCurrentRaycast.gameObject;
         if (onDragCallback != null)
-            onDragCallback(eventData.pointerCurrentRaycast.gameObject.name, transform, eventData.position);
+            onDragCallback(hit != null ? hit.name : string.Empty, transform, eventData.position);
     }
 }

@@ -87,6 +87,9 @@ public class LuaTests
         end)");
         handle.OnDrag(new PointerEventData { pointerCurrentRaycast = new RaycastResult { gameObject = new GameObject("hit") }, position = new Vector2(3, 4) });
         Assert.Equal("hit 3 4 true", L.DoString("return drag"));
+        // Dragged off every raycast target: no hit object, an empty name.
+        handle.OnDrag(new PointerEventData { position = new Vector2(5, 6) });
+        Assert.Equal(" 5 6 true", L.DoString("return drag"));
     }
 
     [Fact]
@@ -105,7 +108,11 @@ public class LuaTests
         cam.SendMessage("NearToFarOver");
         cam.SendMessage("FarToNearOver");
         cam.SendMessage("TimeAgeOVer");
+        string anim_callback = null;
+        MainSceneAnimationEvent.SetAnimCallback((action, event_id, event_name) => anim_callback = action + " " + event_id + " " + event_name);
         scene.TriggerEvent("12");
+        MainSceneAnimationEvent.SetAnimCallback(null);
+        Assert.Equal("MainCity:action_anim_event 12 cg_animation", anim_callback);
         MsgManager.BroadcastToLua("Nobody:action", "lost");
         Assert.Equal("action_near_to_far_over=nothing|action_far_to_near_over=nothing|action_time_age_over=nothing|"
             + "action_anim_event={\"event_id\":\"12\",\"event_name\":\"cg_animation\"}", L.DoString("return table.concat(MainCity.got, '|')"));
