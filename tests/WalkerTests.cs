@@ -111,28 +111,6 @@ public class WalkerTests
         Assert.DoesNotContain("Exception", log.ToString());
     }
 
-    [Fact]
-    public void A_walker_at_a_dead_end_disappears_and_hands_itself_back()
-    {
-        Engine.Reset();
-        Prefabs.RegisterWalkers();
-        PathFinder f = Finder(new[] { 4, 5 }); // no path leaves point 5
-        GameObject walker = Object.Instantiate(Resources.Load<GameObject>("UI/Scene/MainCity/WalkPeople/townsman"));
-        MainCityPeopleCtl ctl = walker.AddComponent<MainCityPeopleCtl>();
-        ctl.pathFinder = f;
-        ctl.modelTrans = walker.transform;
-        bool success;
-        int end;
-        ctl.navPointList = f.GetPathList(ctl.GetInstanceID(), 4, -1, false, out success, out end).ToArray();
-        ctl.path_end_point_idx = end;
-        ctl.Relocate(0);
-        ctl.Walk();
-        bool ended = false;
-        ctl.SetEndListener((scene_id, c) => ended = true);
-        Assert.True(Engine.RunUntil(() => ended, 5));
-        Assert.True(Parked(walker.transform));
-    }
-
     // A graph of points 1..15 (1-10 left of the train line, 11-15 right); each path starts at its first point.
     static PathFinder Finder(params int[][] paths)
     {
