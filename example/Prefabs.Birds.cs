@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The bird and cloud roots and the map bird variants of the birds and clouds job (issue 4).
+// The bird and cloud roots and the map bird variants that the bird and cloud controllers load.
 public static partial class Prefabs
 {
     public static void RegisterBirdsAndClouds()

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The button animator prefab that ButtonAnimator loads (small behaviours job, issue 9).
+// The button animator prefab that ButtonAnimator loads.
 public static partial class Prefabs
 {
     public static void RegisterButtonAnimator()

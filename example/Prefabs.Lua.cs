@@ -1,6 +1,6 @@
 using LuaInterface;
 
-// The game's Lua state of the Lua bindings job (issue 7).
+// The game's Lua state, with the Lua bindings.
 public static partial class Prefabs
 {
     // Creates the game's Lua state (the one MsgManager.BroadcastToLua calls into) with the game's

@@ -1,4 +1,4 @@
-// The game-server stand-in of the purchases and operate log job (issue 6).
+// The game-server stand-in that purchases and the operate log send to.
 public static partial class Prefabs
 {
     // Starts the game-server stand-in on 127.0.0.1:Const.s_server_port (once; later calls do nothing).

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The walker prefabs and the main-city object of the town walkers job (issue 3).
+// The walker prefabs and the main-city object of the town walkers.
 public static partial class Prefabs
 {
     public static readonly string[] walker_names = { "townsman", "townswoman" };

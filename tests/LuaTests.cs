@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// The Lua bindings (issue 7): Lua scripts run through LuaBinder in the game's Lua state.
+// The Lua bindings: Lua scripts run through LuaBinder in the game's Lua state.
 public class LuaTests
 {
     public class TapCounter : MonoBehaviour

@@ -9,9 +9,9 @@ using System.Text;
 
 public class GameServer
 {
-    // HOST: the answer to gem_recharge, operate_gem_recharge and iap_subscription (0 accepts them).
+    // The answer to gem_recharge, operate_gem_recharge and iap_subscription (0 accepts them).
     public static int s_confirm_code = 10000;
-    // HOST: every request that arrived, as "path params".
+    // Every request that arrived, as "path params".
     public static ConcurrentQueue<string> received = new ConcurrentQueue<string>();
 
     static HttpListener m_listener;

@@ -87,7 +87,7 @@ return reg";
             main = this;
         }
 
-        // HOST: runs a chunk; returns its first result; a Lua error is thrown as an Exception.
+        // Runs a chunk; returns its first result; a Lua error is thrown as an Exception.
         public object DoString(string chunk)
         {
             int top = lua.GetTop();
@@ -98,7 +98,7 @@ return reg";
             return ret;
         }
 
-        // HOST: sets a global.
+        // Sets a global.
         public object this[string name]
         {
             set

@@ -35,7 +35,7 @@ namespace Prime31
 
     public class GoogleIAB
     {
-        // HOST: set by a test or the start to let the billing service take the payment.
+        // Set by a test or the start to let the billing service take the payment.
         public static bool paid = false;
 
         static bool m_started = false;

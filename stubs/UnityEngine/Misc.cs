@@ -53,7 +53,7 @@ namespace UnityEngine
         Unknown = 42,
     }
 
-    /// <summary>HOST: platform, language and data folder are what a run sets; the defaults are Android, English and a folder beside the program.</summary>
+    /// <summary>Platform, language and data folder are what a run sets; the defaults are Android, English and a folder beside the program.</summary>
     public static class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.Android;
@@ -73,7 +73,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        /// <summary>The machine's memory in MB; HOST: settable.</summary>
+        /// <summary>The machine's memory in MB; a run may set it.</summary>
         public static int systemMemorySize = (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20);
     }
 
@@ -82,7 +82,7 @@ namespace UnityEngine
         static Dictionary<string, Object> s_assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static Dictionary<string, string> s_files;
 
-        /// <summary>HOST: a prefab or asset built in code, loaded under this path as the engine loads the project's assets.</summary>
+        /// <summary>A prefab or asset built in code, loaded under this path as the engine loads the project's assets.</summary>
         public static void Register(string path, Object asset)
         {
             GameObject go = asset as GameObject;
