@@ -39,11 +39,10 @@ public class BirdAnimNew : MonoBehaviour
 
     public void BirdRandomMove(Vector3 center_pos)
     {
-        TweenAlpha.Begin(transform.gameObject, 0.5f, 1f);
+        TweenAlpha.Begin(gameObject, 0.5f, 1f);
         transform.localScale = Vector3.one*m_size;
         
-        Vector3 pos;
-        pos = new Vector3();
+        Vector3 pos = new Vector3();
 
         // Picks an edge: 0 left, 1 right, 2 bottom, 3 top; each spawn point sits 10 units past
         // that edge, on the XY plane.
@@ -118,7 +117,7 @@ public class BirdAnimNew : MonoBehaviour
                 // is unchanged, so the next call tries the swap again.
                 return;
             }
-            m_ui_container[bird_obj].layer = transform.gameObject.layer;
+            m_ui_container[bird_obj].layer = gameObject.layer;
             m_ui_container[bird_obj].gameObject.name = bird_animation_name;
             m_ui_container[bird_obj].parent = transform;
             m_ui_container[bird_obj].transform.localScale = Vector3.one;

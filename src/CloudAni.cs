@@ -65,8 +65,7 @@ public class CloudAni : MonoBehaviour
         sprite.sprite = spri;
         
 
-        Vector3 pos;
-        pos = new Vector3();
+        Vector3 pos = new Vector3();
 
         switch (Random.Range(0, 4))
         {

@@ -64,8 +64,7 @@ public class CloudAniNew : MonoBehaviour
         sprite.sprite = spri;
         
 
-        Vector3 pos;
-        pos = new Vector3();
+        Vector3 pos = new Vector3();
 
         // Same spawn rule as BirdAnimNew: 10 units past a random edge, with no 1.414 scaling here.
         switch (Random.Range(0, 4))
@@ -93,26 +92,26 @@ public class CloudAniNew : MonoBehaviour
         // One of four 60-degree diagonal sectors; for the range -165 to -105 the integer upper
         // bound is excluded.
         int directionIndex = Random.Range(0, 4);
-        int angleI = -165;
-        int angleA = -105;
+        int angleMin = -165;
+        int angleMax = -105;
         if (directionIndex == 1)
         {
-            angleI = -75;
-            angleA = -15;
+            angleMin = -75;
+            angleMax = -15;
         }
         if (directionIndex == 2)
         {
-            angleI = 15;
-            angleA = 75;
+            angleMin = 15;
+            angleMax = 75;
         }
         if (directionIndex == 3)
         {
-            angleI = 105;
-            angleA = 165;
+            angleMin = 105;
+            angleMax = 165;
         }
         // Because the heading ignores the spawn edge, a cloud may point away from the view and be
         // recycled right after its first tween.
-        int moveAngle = Random.Range(angleI, angleA);
+        int moveAngle = Random.Range(angleMin, angleMax);
         
         Vector3 direction = new Vector3(Mathf.Cos(Mathf.Deg2Rad * moveAngle), Mathf.Sin(Mathf.Deg2Rad * moveAngle),0);
         m_speed = Random.Range(0.7f, 1.5f) * m_move_speed * direction;

@@ -22,7 +22,7 @@ public class CloudBirdAniControl : MonoBehaviour
     private List<Transform> m_trans_list = new List<Transform>();
 
 
-    private string m_plugin_path = "animation/";
+    private string m_asset_path = "animation/";
     private int m_extra_area = 10;
 
 
@@ -59,7 +59,7 @@ public class CloudBirdAniControl : MonoBehaviour
                 break;
         }
         // Any type other than 0 or 1 leaves res_info empty, so the load path is just the folder.
-        GameObject res = (GameObject)ResourceManager.Load(m_plugin_path + res_info);
+        GameObject res = (GameObject)ResourceManager.Load(m_asset_path + res_info);
         m_instant.Init(parent, res, 0, 0);
     }
 
@@ -132,8 +132,7 @@ public class CloudBirdAniControl : MonoBehaviour
         int _size = 0;
         foreach (var trans in m_trans_list)
         {
-            var _movePos = trans.localPosition;
-            if (CheckInArea(_movePos))
+            if (CheckInArea(trans.localPosition))
             {
                 _size++;
             }

@@ -22,7 +22,7 @@ public class CloudBirdAniControlNew : MonoBehaviour
     private List<Transform> m_trans_list = new List<Transform>();
 
 
-    private string m_plugin_path = "animation/";
+    private string m_asset_path = "animation/";
     private int m_extra_area = 10;
 
 
@@ -54,7 +54,7 @@ public class CloudBirdAniControlNew : MonoBehaviour
                 res_info = "CloudRootNew";
                 break;
         }
-        GameObject res = (GameObject)ResourceManager.Load(m_plugin_path + res_info);
+        GameObject res = (GameObject)ResourceManager.Load(m_asset_path + res_info);
         m_instant.Init(parent, res, 0, 0);
     }
 
@@ -116,8 +116,7 @@ public class CloudBirdAniControlNew : MonoBehaviour
         int _size = 0;
         foreach (var trans in m_trans_list)
         {
-            var _movePos = trans.localPosition;
-            if (CheckInArea(_movePos))
+            if (CheckInArea(trans.localPosition))
             {
                 _size++;
             }
