@@ -3,18 +3,12 @@ using LuaInterface;
 
 public class ButtonSoundTypeWrap
 {
-	private static LuaCSFunction topGetterCache;
-	private static LuaCSFunction sideGetterCache;
-	private static LuaCSFunction intToEnumCache;
-
-	public ButtonSoundTypeWrap() { }
-
 	public static void Register(LuaState L)
 	{
 		L.BeginEnum(typeof(ButtonSoundType));
-		L.RegVar("Top", new LuaCSFunction(ButtonSoundTypeWrap.get_Top), null);
-		L.RegVar("Side", new LuaCSFunction(ButtonSoundTypeWrap.get_Side), null);
-		L.RegFunction("IntToEnum", new LuaCSFunction(ButtonSoundTypeWrap.IntToEnum));
+		L.RegVar("Top", get_Top, null);
+		L.RegVar("Side", get_Side, null);
+		L.RegFunction("IntToEnum", IntToEnum);
 		L.EndEnum();
 	}
 

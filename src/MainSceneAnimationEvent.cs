@@ -1,14 +1,10 @@
 using System;
-using System.Collections;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
 public class MainSceneAnimationEvent : MonoBehaviour
 {
     private Animator animator;
-    public MainSceneAnimationEvent()
-    {
-    }
 
     /// <summary>
     /// Replaces any earlier callback, because only one is held at a time.
@@ -21,9 +17,6 @@ public class MainSceneAnimationEvent : MonoBehaviour
     //播放动画事件触发
     public void TriggerEvent(string event_id)
     {
-        Hashtable param = new Hashtable();
-        param.Add("button", transform);
-        Transform btn = transform;
         string city_name = "MainCity";
         // Looks up the Animator on the first event only, then reuses it.
         if (animator == null)

@@ -7,9 +7,9 @@ public class OnDragHandleWrap
 	public static void Register(LuaState L)
 	{
 		L.BeginClass(typeof(OnDragHandle), typeof(MonoBehaviour));
-		L.RegFunction("SetDragCallback", new LuaCSFunction(SetDragCallback));
-		L.RegFunction("__eq", new LuaCSFunction(op_Equality));
-		L.RegFunction("__tostring", new LuaCSFunction(ToLua.op_ToString));
+		L.RegFunction("SetDragCallback", SetDragCallback);
+		L.RegFunction("__eq", op_Equality);
+		L.RegFunction("__tostring", ToLua.op_ToString);
 		L.EndClass();
 	}
 
