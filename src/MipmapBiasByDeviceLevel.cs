@@ -11,11 +11,11 @@ public class MipmapBiasByDeviceLevel : MonoBehaviour
 
     void Awake()
     {
-        Renderer m_R = GetComponent<Renderer>();
-        if (m_R != null)
+        Renderer render = GetComponent<Renderer>();
+        if (render != null)
         {
             // sharedMaterial changes the material for every renderer that uses it.
-            Material material = m_R.sharedMaterial;
+            Material material = render.sharedMaterial;
             if (material != null)
             {
                 if (material.mainTexture != null)
