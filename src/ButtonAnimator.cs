@@ -35,7 +35,7 @@ public class ButtonAnimator : MonoBehaviour
             return;
         }
 
-        GameObject animator_obj = Instantiate(animator_prefab) as GameObject;
+        GameObject animator_obj = Instantiate(animator_prefab);
         animator_obj.name = "button_animator";
         animator_obj.transform.parent = m_button_trans;
         animator_obj.transform.localScale = Vector3.one;

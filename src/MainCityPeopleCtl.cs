@@ -503,7 +503,7 @@ public class MainCityPeopleCtl : MonoBehaviour
 
         // Angle from the x axis in degrees, from -180 to 180; eight 45-degree sectors give
         // directions 1-8.
-        var arctan = Mathf.Atan2(delta_pos.y, delta_pos.x) * 180 / Mathf.PI;
+        var arctan = Mathf.Atan2(delta_pos.y, delta_pos.x) * Mathf.Rad2Deg;
 
         if (arctan >= 90 - 22.5 &&
             arctan <= 90 + 22.5)

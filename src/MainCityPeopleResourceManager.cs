@@ -74,7 +74,7 @@ public class MainCityPeopleResourceManager
                 // Parks the model far out of view until a walker relocates it.
                 model_trans.position = new Vector3(0, -50000, 0);
                 model_trans.localScale = new Vector3(1.15f, 1.15f, 1.15f);
-                list.Add(new MainCityPeopleModelItem(config, walk_people.gameObject));
+                list.Add(new MainCityPeopleModelItem(config, walk_people));
             }
         }
     }

@@ -34,7 +34,7 @@ public class ObjInstantian
         }
         else
         {
-            item = ((GameObject)Object.Instantiate(m_prefab)).transform;
+            item = Object.Instantiate(m_prefab).transform;
             item.parent = cur_parent;
         }
         m_used_list.Add(item);

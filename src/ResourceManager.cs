@@ -20,6 +20,6 @@ public static class ResourceManager
         {
             return null;
         }
-        return (GameObject)Object.Instantiate(res);
+        return Object.Instantiate(res);
     }
 }
